@@ -11,6 +11,9 @@ namespace TravelGuideApp
         public static readonly string APP_URI_ANDROID = "https://play.google.com/store/apps/details?id=net.selsalin.barcelona";
         public static readonly string APP_URI_IOS = "https://itunes.apple.com/app/id1309608347";
 
+        // Base address of the events download; the device stand-in points it at this machine.
+        public static string API_URL = "http://guide-images.example/api/";
+
         public static readonly string DEVELOPER_EMAIL = "mailto:developer@guide-app.example";
 
         public static readonly int MAIN_DB_VERSION = 10;

@@ -1,5 +1,10 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 using TravelGuideApp.View;
 using TravelGuideApp.ViewModel;
@@ -8,6 +13,139 @@ namespace TravelGuideApp
 {
     public partial class DetailPage : ContentPage
     {
+        // Header photo height and toolbar height, as laid out in InitializeComponent.
+        const double HEADER_HEIGHT = 240;
+        const double TOOLBAR_HEIGHT = 52;
+
+        MainViewModel vm;
+
+        DetailPage root;
+        CachedImage image;
+        ScrollView scrollView;
+        Layout<Xamarin.Forms.View> contentHolder;
+        Label slideName;
+        StackLayout showOnMapButton;
+        StackLayout showRouteButton;
+        BoxView additionalInfoTopMargin;
+        StackLayout date;
+        StackLayout time;
+        StackLayout dateAlt;
+        StackLayout timeAlt;
+        StackLayout price;
+        BoxView additionalInfoBottomMargin;
+        StackLayout phone;
+        StackLayout website;
+        StackLayout tickets;
+        DescriptionView description;
+        StackLayout readMoreButton;
+        CachedImage relatedShadow;
+        StackLayout relatedTitle;
+        CollectionLayout relatedList;
+        BoxView relatedDivider;
+        BoxView spacer;
+        Frame scrollButton;
+        BoxView toolbarBackground;
+        CachedImage toolbarShadow;
+        View.ImageButton bookmarkButton;
+        View.ImageButton backButton;
+        BoxView statusBar;
+
+        public DetailPage()
+        {
+            // The page shares the single view model, whose Slide is the item being shown.
+            BindingContext = vm = MainViewModel.Instance;
+            InitializeComponent();
+            NavigationPage.SetHasNavigationBar(this, false);
+
+            if (Device.RuntimePlatform == Device.Android || Device.RuntimePlatform == Device.iOS)
+            {
+                statusBar.HeightRequest = vm.StatusBarHeight;
+                toolbarBackground.HeightRequest = TOOLBAR_HEIGHT + vm.StatusBarHeight;
+                backButton.Margin = new Thickness(0, vm.StatusBarHeight, 0, 0);
+                bookmarkButton.Margin = new Thickness(0, vm.StatusBarHeight, 0, 0);
+            }
+            if (Device.RuntimePlatform == Device.Android)
+                RelativeLayout.SetYConstraint(scrollButton, Constraint.RelativeToParent(df));
+        }
+
+        /// <summary>
+        /// Loads the page from DetailPage.xaml and picks up its named elements.
+        /// </summary>
+        void __InitComponentRuntime()
+        {
+            this.LoadFromXaml(typeof(DetailPage));
+            foreach (var field in typeof(DetailPage).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+                if (this.FindByName<object>(field.Name) is object element && field.FieldType.IsInstanceOfType(element))
+                    field.SetValue(this, element);
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            App.CurrentPage = ActivePage.DETAIL;
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            App.CurrentPage = ActivePage.MAIN;
+        }
+
+        /// <summary>
+        /// Once the header is scrolled under the toolbar, the toolbar, its shadow and the status
+        /// bar show; the scroll button fades in over the next 100 of scrolling.
+        /// </summary>
+        void Scrolled(object sender, ScrolledEventArgs e)
+        {
+            var underToolbar = HeaderScrollDistance;
+            var isUnder = e.ScrollY >= underToolbar;
+            toolbarBackground.IsVisible = isUnder;
+            toolbarShadow.IsVisible = isUnder;
+            statusBar.IsVisible = isUnder;
+            scrollButton.Opacity = Math.Max(0, Math.Min(1, (e.ScrollY - underToolbar) / 100));
+        }
+
+        double HeaderScrollDistance { get { return HEADER_HEIGHT - TOOLBAR_HEIGHT - vm.StatusBarHeight; } }
+
+        async void ShowGallery(object sender, EventArgs e)
+        {
+            if (vm.Slide != null && vm.Slide.HasGallery)
+                await Navigation.PushModalAsync(new GalleryPage());
+        }
+
+        void ViewPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == HeightProperty.PropertyName || e.PropertyName == IsVisibleProperty.PropertyName)
+                UpdateSpacer();
+        }
+
+        void TitlePropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == HeightProperty.PropertyName)
+                UpdateSpacer();
+        }
+
+        /// <summary>
+        /// Keeps the details tall enough to scroll up under the toolbar, however short they are.
+        /// </summary>
+        void UpdateSpacer()
+        {
+            var details = spacer?.Parent as StackLayout;
+            if (details == null || scrollView == null) return;
+            var used = details.Children.Where(c => c != spacer && c.IsVisible && c.Height > 0).Sum(c => c.Height);
+            spacer.HeightRequest = Math.Max(0, scrollView.Height + HeaderScrollDistance - used);
+        }
+
+        async void BackClicked(object sender, EventArgs e)
+        {
+            await Navigation.PopAsync();
+        }
+
+        async void ScrollToTop(object sender, EventArgs e)
+        {
+            await scrollView.ScrollToAsync(0, 0, true);
+        }
+
         /// <summary>
         /// Height left for content: the parent's height minus the navigation height and a fixed 56.
         /// For example, a 700-high parent with NavigationHeight 64 gives 580. The result goes
@@ -15,10 +153,16 @@ namespace TravelGuideApp
         /// </summary>
         double df(RelativeLayout parent) { return parent.Height - vm.NavigationHeight - 56; }
 
-        DataTemplate RelatedItemTemplate()
+        /// <summary>
+        /// Builds one related row; InitializeComponent hands it the page and its parents.
+        /// </summary>
+        class RelatedItemTemplate
         {
-            // The factory runs once per row, so each row gets its own controls and bindings.
-            return new DataTemplate(() =>
+            public object[] parentValues;
+            public DetailPage root;
+
+            // Runs once per row, so each row gets its own controls and bindings.
+            public object LoadDataTemplate()
             {
                 var thumbnail = new CachedImage
                 {
@@ -62,7 +206,7 @@ namespace TravelGuideApp
                     Spacing = 0,
                     Children = { thumbnail, text }
                 };
-            });
+            }
         }
     }
 }

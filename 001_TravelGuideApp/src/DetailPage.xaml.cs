@@ -37,7 +37,7 @@ namespace TravelGuideApp
 
 			var image = new CachedImage ();
 			var scrollView = new ScrollView ();
-			var contentHolder = new RelativeLayout ();
+			Layout<Xamarin.Forms.View> contentHolder = new RelativeLayout ();
 			var slideName = new Label ();
 			var showOnMapButton = new StackLayout ();
 			var showRouteButton = new StackLayout ();
@@ -64,7 +64,7 @@ namespace TravelGuideApp
 			var bookmarkButton = new global::TravelGuideApp.View.ImageButton ();
 			var backButton = new global::TravelGuideApp.View.ImageButton ();
 			var statusBar = new BoxView ();
-			var pageLayout = new RelativeLayout ();
+			Layout<Xamarin.Forms.View> pageLayout = new RelativeLayout ();
 			var detailsStack = new StackLayout ();
 
 			// Reuses an existing name scope if one is already attached, so names registered

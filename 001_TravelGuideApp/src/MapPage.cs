@@ -5,6 +5,25 @@ namespace TravelGuideApp
 {
     public partial class MapPage : ContentPage
     {
+        View.XamarinMapView map;
+        View.InfoWindowContainer infoWindow;
+        Layout<Xamarin.Forms.View> infoWindowLayout;
+        CachedImage image;
+        StackLayout iwContent;
+        Label iwTitle;
+        Label iwDirection;
+        Label iwDistance;
+        StackLayout iwPeriod;
+        StackLayout iwWorkhours;
+        StackLayout iwPricing;
+        StackLayout loadingLabel;
+        Frame mapTitle;
+        Frame toggleDrawer;
+        Frame toggleBookmarks;
+        Frame showLocation;
+        BoxView statusBar;
+        Frame superButton;
+
         /// <summary>
         /// Builds the page in code; converter falls back to application-level "emptyString"
         /// resource.
@@ -19,7 +38,7 @@ namespace TravelGuideApp
             var emptyString = (IValueConverter)emptyStringResource;
             var secondaryTextColor = Color.FromHex("#757575");
 
-            var rootLayout = new RelativeLayout();
+            Layout<Xamarin.Forms.View> rootLayout = new RelativeLayout();
 
             // Map
             map = new View.XamarinMapView();
@@ -33,8 +52,8 @@ namespace TravelGuideApp
             infoWindow.BackgroundColor = Color.White;
             infoWindow.HiddenOffset = 20;
             infoWindow.SetBinding(View.InfoWindowContainer.InfoProperty, new Binding("InfoWindow"));
-            infoWindow.PropertyChanged += InfoWindowChanged;
             infoWindow.TranslationY = 20;
+            infoWindow.PropertyChanged += InfoWindowChanged;
             RelativeLayout.SetYConstraint(infoWindow, Constraint.RelativeToParent(parent => parent.Height));
             RelativeLayout.SetWidthConstraint(infoWindow, Constraint.RelativeToParent(parent => parent.Width));
             RelativeLayout.SetHeightConstraint(infoWindow, Constraint.RelativeToParent(parent => parent.Height));

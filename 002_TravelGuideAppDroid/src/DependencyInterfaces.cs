@@ -4,6 +4,8 @@ using Android.Views;
 using Plugin.CurrentActivity;
 using TravelGuideApp.Utils;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TravelGuideApp.Droid.DependencyInterfaces))]
+
 namespace TravelGuideApp.Droid
 {
     public class DependencyInterfaces : Java.Lang.Object, IUtils

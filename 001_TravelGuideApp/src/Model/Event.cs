@@ -13,7 +13,7 @@ namespace TravelGuideApp.Model
     /// Event entry. Members ending in C hold stored values; the matching getters decode each one on
     /// first use and cache the result.
     /// </summary>
-    public class Event : BaseObject, IRelated, ISlide, INotifyPropertyChanged
+    public class Event : BaseObject, IInfoWindow, IRelated, ISlide, INotifyPropertyChanged
     {
         public override ContentType GetContentType()
         {
@@ -61,6 +61,7 @@ namespace TravelGuideApp.Model
         public bool HasBookmarkMode => true;
         public bool HasContacts     => HasTickets;
         public bool HasGallery      => false;
+        public bool HasImage        => ImageName != null;
         /// <summary>
         /// A RelatedPlaceID of zero means the event has no venue.
         /// </summary>

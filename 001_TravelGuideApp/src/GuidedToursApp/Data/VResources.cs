@@ -161,6 +161,20 @@ namespace GuidedToursApp.Data
           , { "placeholder_event_list", "Все события – {0}" }
           , { "placeholder_from", "от " }
           , { "placeholder_guide", "Гид" }
+          , { "placeholder_month_1", "янв" }
+          , { "placeholder_month_2", "фев" }
+          , { "placeholder_month_3", "мар" }
+          , { "placeholder_month_4", "апр" }
+          , { "placeholder_month_5", "май" }
+          , { "placeholder_month_6", "июн" }
+          , { "placeholder_month_7", "июл" }
+          , { "placeholder_month_8", "авг" }
+          , { "placeholder_month_9", "сен" }
+          , { "placeholder_month_10", "окт" }
+          , { "placeholder_month_11", "ноя" }
+          , { "placeholder_month_12", "дек" }
+          , { "placeholder_month_add_5", "сер. " }
+          , { "placeholder_month_add_75", "кон. " }
           , { "placeholder_ok", "OK" }
           , { "placeholder_price_free", "беспл." }
           , { "placeholder_read_less", "Свернуть" }
