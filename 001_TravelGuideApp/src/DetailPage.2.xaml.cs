@@ -6,6 +6,7 @@ using FFImageLoading.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
+using TravelGuideApp.Model;
 using TravelGuideApp.View;
 using TravelGuideApp.ViewModel;
 
@@ -18,6 +19,9 @@ namespace TravelGuideApp
         const double TOOLBAR_HEIGHT = 52;
 
         MainViewModel vm;
+        // The item this page was opened for; the shared view model's Slide moves on when a
+        // related item opens on top of it.
+        readonly ISlide slide;
 
         DetailPage root;
         CachedImage image;
@@ -54,6 +58,7 @@ namespace TravelGuideApp
         {
             // The page shares the single view model, whose Slide is the item being shown.
             BindingContext = vm = MainViewModel.Instance;
+            slide = vm.Slide;
             InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, false);
 
@@ -79,10 +84,12 @@ namespace TravelGuideApp
                     field.SetValue(this, element);
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             base.OnAppearing();
             App.CurrentPage = ActivePage.DETAIL;
+            if (slide != null && vm.Slide != slide)
+                await vm.ShowSlide(slide);
         }
 
         protected override void OnDisappearing()

@@ -23,6 +23,9 @@ namespace TravelGuideApp.Model
 
 		public override ContentType GetContentType() { return ContentType.Route; }
 
+		public bool IsEvent { get { return false; } }
+		public bool IsPlace { get { return false; } }
+		public string EventLabel { get { return null; } }
 		public string LabelReservation { get { return null; } }
 		public int IsPaidFreeC { get; set; }
 		public string DescriptionC { get; set; }

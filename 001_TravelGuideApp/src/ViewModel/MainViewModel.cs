@@ -253,9 +253,19 @@ namespace TravelGuideApp.ViewModel
             return places;
         }
 
+        /// <summary>
+        /// Fills the grid with the current type's items, only the bookmarked ones while the filter
+        /// is on; with none bookmarked it says so and turns the filter off.
+        /// </summary>
         void UpdateGrid()
         {
-            GridPlaces = CurrentItems().Where(i => !IsBookmarksOnly || i.IsBookmarked).Cast<object>().ToList();
+            var items = CurrentItems();
+            if (IsBookmarksOnly && !items.Any(i => i.IsBookmarked))
+            {
+                NotificationManager?.Notify(VResources.Get("dialog_no_bookmarks"), null);
+                IsBookmarksOnly = false;
+            }
+            GridPlaces = items.Where(i => !IsBookmarksOnly || i.IsBookmarked).Cast<object>().ToList();
             OnPropertyChanged(nameof(GridTitle));
         }
 
@@ -273,12 +283,6 @@ namespace TravelGuideApp.ViewModel
         {
             IsBookmarksOnly = !IsBookmarksOnly;
             UpdateGrid();
-            if (IsBookmarksOnly && GridPlaces.Count == 0)
-            {
-                NotificationManager?.Notify(VResources.Get("dialog_no_bookmarks"), null);
-                IsBookmarksOnly = false;
-                UpdateGrid();
-            }
             if (routeSteps == null)
                 UpdateMapPoints();
         }
@@ -302,15 +306,24 @@ namespace TravelGuideApp.ViewModel
                 return;
             }
 
+            await ShowSlide(item);
+            await Navigation.PushAsync(new DetailPage());
+
+            if (NeedToPurchase && App.ActionsDone % AdProperties.ACTIONS_TO_SHOW_ADS == 0)
+                await Navigation.PushModalAsync(new AdPage());
+        }
+
+        /// <summary>
+        /// Makes an item the details' slide: description collapsed, its related items, its info
+        /// loaded. A details page shown again after a related item's calls it for its own item.
+        /// </summary>
+        public async Task ShowSlide(ISlide item)
+        {
             Slide = item;
             IsDescriptionCollapsed = true;
             IsGalleryExpanded = false;
             Related = GetRelated(item);
             await item.LoadInfo();
-            await Navigation.PushAsync(new DetailPage());
-
-            if (NeedToPurchase && App.ActionsDone % AdProperties.ACTIONS_TO_SHOW_ADS == 0)
-                await Navigation.PushModalAsync(new AdPage());
         }
 
         List<IRelated> GetRelated(ISlide item)
