@@ -180,6 +180,7 @@ public sealed partial class Phone
                 view.Parent = cv;
                 cache[item] = view;
             }
+            else if (!ReferenceEquals(view.BindingContext, item)) view.BindingContext = item; // a new source rebinds its views, as the adapter does
             Place(view, width, view.HeightRequest);
             if (touchable && cv.SelectionMode != SelectionMode.None) Tappable("item " + (i + 1), () => cv.SelectedItem = item, () => Render(view, false, touchable));
             else Render(view, false, touchable);
