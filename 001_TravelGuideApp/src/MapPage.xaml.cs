@@ -127,6 +127,10 @@ namespace TravelGuideApp
 
         void InfoWindowChanged(object sender, PropertyChangedEventArgs e)
         {
+            // New info sizes the card at once: iwContent's LayoutChanged only follows when a shown
+            // row moves, and an item with no text (e.g. a route step) shows no row.
+            if (e.PropertyName == "Info")
+                ResizeInfoWindow(sender, e);
             if (e.PropertyName == TranslationYProperty.PropertyName)
             {
                 // TranslationY only falls below -navigationHeight once the card rises past the

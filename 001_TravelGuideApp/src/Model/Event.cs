@@ -37,9 +37,10 @@ namespace TravelGuideApp.Model
         public        string DescriptionC       { get; set; }
         /// <summary>
         /// Sets the field directly, so loading a stored flag neither writes a bookmark nor raises a
-        /// change. Any non-empty value counts as bookmarked.
+        /// change. Any non-empty value counts as bookmarked. The getter is there because sqlite-net
+        /// fills only properties that have one.
         /// </summary>
-        public        string IsBookmarkedC      { set => isBookmarked = !string.IsNullOrEmpty(value); }
+        public        string IsBookmarkedC      { get => isBookmarked ? "1" : null; set => isBookmarked = !string.IsNullOrEmpty(value); }
         public        string RelatedPlaceNameC  { get; set; }
         private       bool   isBookmarked;
         private       string dateAndTime;

@@ -30,10 +30,11 @@ namespace TravelGuideApp.Model
 		public int IsPaidFreeC { get; set; }
 		public string DescriptionC { get; set; }
 		/// <summary>
-		/// Write-only, for loading stored rows: it sets the flag without touching the database or
-		/// raising a change.
+		/// For loading stored rows: it sets the flag without touching the database or raising a
+		/// change. The getter is there because sqlite-net fills only properties that have one.
 		/// </summary>
 		public string IsBookmarkedC {
+			get { return isBookmarked ? "1" : null; }
 			set { isBookmarked = value != null && value.Length > 0; }
 		}
 		public string PriceC { get; set; }
