@@ -515,7 +515,7 @@ namespace TravelGuideApp.ViewModel
             IsMapLoading = true;
 
             var features = new List<CustomPointFeature>();
-            foreach (var item in CurrentItems().Where(i => !IsBookmarksOnly || i.IsBookmarked))
+            foreach (var item in CurrentItems().Where(i => !IsBookmarksOnly || i.IsBookmarked).Distinct())
             {
                 if (item is Place place && place.HasLocation)
                     features.Add(ToFeature(place, place));
