@@ -61,7 +61,6 @@ namespace TravelGuideApp.ViewModel
             NotificationManager = DependencyService.Get<INotify>();
 
             MenuItems = new ObservableCollection<Model.MenuItem>();
-            BuildMenu();
             LoadPlaces();
         }
 
@@ -106,7 +105,7 @@ namespace TravelGuideApp.ViewModel
             set
             {
                 if (!SetField(ref pageIndex, value)) return;
-                if (value == MainPage.PAGE_MAP && routeSteps == null)
+                if (value == MainPage.PAGE_MAP)
                     UpdateMapPoints();
             }
         }
@@ -242,8 +241,7 @@ namespace TravelGuideApp.ViewModel
             UpdateGrid();
             BuildMenu();
             OnPropertyChanged(nameof(LabelPurchaseFeatureRouteList));
-            if (routeSteps == null)
-                UpdateMapPoints();
+            UpdateMapPoints();
         }
 
         IEnumerable<ISlide> CurrentItems()
@@ -271,11 +269,12 @@ namespace TravelGuideApp.ViewModel
 
         public void ShowContentType(ContentType type)
         {
-            LeaveRoute();
             contentType = type;
             UpdateGrid();
             UpdateMenuSelection();
+            // In route mode the points wait for LeaveRoute, which brings them back.
             UpdateMapPoints();
+            LeaveRoute();
             PageIndex = MainPage.PAGE_LIST;
         }
 
@@ -283,8 +282,7 @@ namespace TravelGuideApp.ViewModel
         {
             IsBookmarksOnly = !IsBookmarksOnly;
             UpdateGrid();
-            if (routeSteps == null)
-                UpdateMapPoints();
+            UpdateMapPoints();
         }
 
         public void ToggleView()
@@ -400,7 +398,6 @@ namespace TravelGuideApp.ViewModel
             App.Lang = App.Lang == App.LANG_RU ? App.LANG_EN : App.LANG_RU;
             preferences?.SetInt(App.PREF_LANG, App.Lang);
             OnPropertyChanged(string.Empty);
-            BuildMenu();
             LoadPlaces();
         }
 
@@ -506,12 +503,12 @@ namespace TravelGuideApp.ViewModel
 
         /// <summary>
         /// Hands the map the current content's points that have a location; an event stands at its
-        /// venue.
+        /// venue. In route mode the map shows the route's steps instead.
         /// </summary>
         void UpdateMapPoints()
         {
             var map = MapMethods;
-            if (map == null) return;
+            if (map == null || routeSteps != null) return;
             IsMapLoading = true;
 
             var features = new List<CustomPointFeature>();
@@ -524,7 +521,6 @@ namespace TravelGuideApp.ViewModel
                     features.Add(ToFeature((BaseObject)item, venue));
             }
             map.SetPointFeatureSource(features, SOURCE_POINTS, true);
-            map.SetLineFeatureSource(new List<CustomLineFeature>(), SOURCE_ROUTE);
             if (!mapLayersAdded)
             {
                 map.AddLayers(new[] { "route-line", "clusters", "points" }, new[] { SOURCE_ROUTE, SOURCE_POINTS, SOURCE_POINTS },
@@ -650,6 +646,7 @@ namespace TravelGuideApp.ViewModel
             MapTitle = null;
             InfoWindow = null;
             RaiseRouteMode();
+            MapMethods?.SetLineFeatureSource(new List<CustomLineFeature>(), SOURCE_ROUTE);
             UpdateMapPoints();
         }
 
