@@ -75,6 +75,8 @@ namespace TravelGuideApp.Tests
             using (var phone = new Phone())
             {
                 dataDir = phone.DataDir;
+                Assert.Contains("MON\u00A0–\u00A0FRI", phone.Send("tap item 1"));
+                phone.Send("back");
                 phone.Send("tap ic_menu");
                 var russian = phone.Send("tap Изменить язык на русский");
                 Assert.Contains("[1] Список* [2] Карта", russian);
@@ -83,6 +85,7 @@ namespace TravelGuideApp.Tests
                 phone.Send("back");
                 var hours = phone.Send("tap item 1");
                 Assert.Contains("ПН\u00A0–\u00A0ПТ\u202F•\u202F9:00\u00A0–\u00A018:00", hours);
+                Assert.Contains("МАЙ\u00A0–\u00A0СЕН", hours);
             }
             using (var phone = new Phone(dataDir))
             {

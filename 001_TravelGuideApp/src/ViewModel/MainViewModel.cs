@@ -685,7 +685,8 @@ namespace TravelGuideApp.ViewModel
 
         bool SetField<T>(ref T field, T value, [CallerMemberName] string propertyName = "")
         {
-            if (EqualityComparer<T>.Default.Equals(field, value)) return false;
+            // Objects compare by reference: a reloaded item equals its old copy by ID, not by data.
+            if (field is ValueType ? field.Equals(value) : ReferenceEquals(field, value)) return false;
             field = value;
             OnPropertyChanged(propertyName);
             return true;
