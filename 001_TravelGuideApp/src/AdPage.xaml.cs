@@ -30,9 +30,9 @@ namespace TravelGuideApp
             if (Device.RuntimePlatform == Device.iOS)
             {
                 DeviceOrientations orientation = DependencyService.Get<IUtils>().GetOrientation();
-                // Without a notch in landscape the status bar still takes space, so 20 points of
-                // top padding keep content below it. Notched devices and portrait get zero.
-                if (!DependencyService.Get<IUtils>().IsNotch() && orientation == DeviceOrientations.Landscape)
+                // Without a notch in portrait the status bar takes space, so 20 points of top
+                // padding keep content below it. Notched devices and landscape get zero.
+                if (!DependencyService.Get<IUtils>().IsNotch() && orientation == DeviceOrientations.Portrait)
                 {
                     this.Padding = new Thickness(0, 20, 0, 0);
                 }

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 
 namespace TravelGuideApp.Tests
@@ -15,6 +16,17 @@ namespace TravelGuideApp.Tests
         static int Items(string screen) => Regex.Matches(screen, @"\] item \d").Count;
         static string Title(string screen) => Regex.Match(screen, @"<ic_menu_white_24dp\.png>\n(.*)\n").Groups[1].Value;
         static string Row(string screen, string after) => Regex.Match(screen, Regex.Escape(after) + @"\n\[(\d+)\] \(tap area\)").Groups[1].Value;
+
+        /// <summary>Gives the shown details' description view this text; returns its labels once built.</summary>
+        static object Description(Phone phone, string text)
+        {
+            var page = phone.Call(phone.Call(phone.CallStatic("Xamarin.Forms.Application", "Current"), "MainPage"), "CurrentPage");
+            var view = phone.Call(page, "description");
+            phone.Call(view, "Text", text);
+            var labels = phone.Call(view, "InternalChildren");
+            SpinWait.SpinUntil(() => (int)phone.Call(labels, "Count") == text.Split('\n').Length, 5000);
+            return labels;
+        }
 
         [Fact]
         public void MenuContentTypesFillTheGridSetItsTitleAndHighlightTheEntry()
@@ -93,7 +105,10 @@ namespace TravelGuideApp.Tests
                 Assert.Contains($"OCT{Dash}APR\n", place);
                 Assert.Contains($"10:00{Dash}16:00\n", place);
                 Assert.Contains("[2] Read more", place);
+                // Plain text, as the sample data hides descriptions: every section opens in full.
+                var labels = Description(phone, "One\nTwo\nThree");
                 Assert.Contains("[2] Read less", phone.Send("tap Read more"));
+                Assert.Equal(new[] { -1.0, -1.0, -1.0 }, Enumerable.Range(0, 3).Select(i => (double)phone.Call(phone.Call(labels, "get_Item", i), "HeightRequest")));
 
                 // Its events, event 1 once for its two dates.
                 Assert.Contains("All events – ", place);

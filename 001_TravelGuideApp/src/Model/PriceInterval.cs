@@ -24,7 +24,7 @@ namespace TravelGuideApp.Model
 		public override string GetInterval(string separator)
         {
 			if (AName == null)
-            	BName = A.ToString();
+            	AName = A.ToString();
 
 			if (BName == null)
 				BName = B.ToString();

@@ -70,15 +70,14 @@ namespace TravelGuideApp.Model
 		{
 			string msg;
 			int hh = (int)time;
-			// Fractions become minutes: 9.5 gives 9:30 and 9.25 gives 9:15; float error can cut a
-			// minute off.
-			int mm = (int)((time % 1) * 60);
+			// Fractions become minutes, rounded: 9.5 gives 9:30 and 9.25 gives 9:15.
+			int mm = (int)System.Math.Round((time % 1) * 60);
 
 			if (type == TYPE_12)
 			{
-				// Twelve-hour form subtracts 12 only above 12, so 12.5 shows "12:30pm" and 0.5
-				// shows "0:30am".
-				hh = (hh > 12) ? hh - 12 : hh;
+				// Twelve-hour form subtracts 12 above 12 and shows hour 0 as 12, so 12.5 shows
+				// "12:30pm" and 0.5 shows "12:30am".
+				hh = (hh > 12) ? hh - 12 : (hh == 0) ? 12 : hh;
 			}
 
 			msg = $"{hh}";

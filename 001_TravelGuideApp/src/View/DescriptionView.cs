@@ -86,18 +86,17 @@ namespace TravelGuideApp.View
         {
             if (Text != null)
             {
-                Children.Clear();
-
                 // Only HTML entities are decoded; any tags stay in the text.
                 var html = WebUtility.HtmlDecode(Text);
                 var sections = await GetSections(html);
+                Children.Clear();
                 var i = 0;
                 foreach (var section in sections)
                 {
                     var label = new Label
                     {
                         FontSize = FontSize,
-                        HeightRequest = Collapsed ? CollapsedHeight : -1,
+                        HeightRequest = i == 0 && Collapsed ? CollapsedHeight : -1,
                         IsVisible = i == 0 || !Collapsed,
                         Text = section,
                         TextColor = Color.FromHex(TextColorHex)
