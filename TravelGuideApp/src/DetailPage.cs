@@ -70,7 +70,7 @@ namespace TravelGuideApp
                 bookmarkButton.Margin = new Thickness(0, vm.StatusBarHeight, 0, 0);
             }
             if (Device.RuntimePlatform == Device.Android)
-                RelativeLayout.SetYConstraint(scrollButton, Constraint.RelativeToParent(df));
+                RelativeLayout.SetYConstraint(scrollButton, Constraint.RelativeToParent(ScrollButtonY));
         }
 
         /// <summary>
@@ -154,11 +154,12 @@ namespace TravelGuideApp
         }
 
         /// <summary>
-        /// Height left for content: the parent's height minus the navigation height and a fixed 56.
+        /// The scroll button's Y above the navigation bar: the parent's height minus the navigation
+        /// height and a fixed 56.
         /// For example, a 700-high parent with NavigationHeight 64 gives 580. The result goes
         /// negative when the parent is shorter than the two subtractions combined.
         /// </summary>
-        double df(RelativeLayout parent) { return parent.Height - vm.NavigationHeight - 56; }
+        double ScrollButtonY(RelativeLayout parent) { return parent.Height - vm.NavigationHeight - 56; }
 
         /// <summary>
         /// Builds one related row; InitializeComponent hands it the page and its parents.
