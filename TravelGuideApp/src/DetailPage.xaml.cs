@@ -218,9 +218,9 @@ namespace TravelGuideApp
 
 			image.Aspect = Aspect.AspectFill;
 			image.BackgroundColor = accentColor;
-			// The 240 header height must match the overlay and topMarginViewContainer heights,
-			// otherwise the photo and the scrolled content will not line up.
-			RelativeLayout.SetHeightConstraint (image, Constraint.Constant (240));
+			// The header height is shared with the overlay and topMarginViewContainer, so the
+			// photo and the scrolled content line up.
+			RelativeLayout.SetHeightConstraint (image, Constraint.Constant (HEADER_HEIGHT));
 			RelativeLayout.SetWidthConstraint (image, Constraint.RelativeToParent (parent => parent.Width));
 			image.SetBinding (CachedImage.SourceProperty, "Slide.Image");
 			pageLayout.Children.Add (image);
@@ -228,7 +228,7 @@ namespace TravelGuideApp
 			// Alpha 128 of 255 darkens the photo by about half so the white title and gallery
 			// count stay readable.
 			var imageOverlay = new BoxView { BackgroundColor = Color.FromRgba (0, 0, 0, 128) };
-			RelativeLayout.SetHeightConstraint (imageOverlay, Constraint.Constant (240));
+			RelativeLayout.SetHeightConstraint (imageOverlay, Constraint.Constant (HEADER_HEIGHT));
 			RelativeLayout.SetWidthConstraint (imageOverlay, Constraint.RelativeToParent (parent => parent.Width));
 			pageLayout.Children.Add (imageOverlay);
 
@@ -307,7 +307,7 @@ namespace TravelGuideApp
 			// This transparent block reserves the header height inside the scrolling stack, and
 			// tapping it opens the gallery even though the photo itself sits behind the scroll
 			// view.
-			var topMarginViewContainer = new BoxView { HeightRequest = 240 };
+			var topMarginViewContainer = new BoxView { HeightRequest = HEADER_HEIGHT };
 			var tapGestureRecognizer = new TapGestureRecognizer ();
 			tapGestureRecognizer.Tapped += ShowGallery;
 			topMarginViewContainer.GestureRecognizers.Add (tapGestureRecognizer);
@@ -447,7 +447,7 @@ namespace TravelGuideApp
 
 			toolbarBackground.BackgroundColor = AppResources.APP_COLOR_PRIMARY;
 			toolbarBackground.IsVisible = false;
-			toolbarBackground.HeightRequest = 52;
+			toolbarBackground.HeightRequest = TOOLBAR_HEIGHT;
 			RelativeLayout.SetWidthConstraint (toolbarBackground, Constraint.RelativeToParent (parent => parent.Width));
 			pageLayout.Children.Add (toolbarBackground);
 
