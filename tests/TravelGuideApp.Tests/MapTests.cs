@@ -5,7 +5,7 @@ using Xunit;
 namespace TravelGuideApp.Tests
 {
     /// <summary>
-    /// The map (issue 4). Places have no location in the sample data (hidden coordinates), so the
+    /// The map. Places have no location in the sample data (hidden coordinates), so the
     /// point source of places and events is empty and every point sits at 0,0; route steps are
     /// the only points, and have no text, so their info window shows only its buttons.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace TravelGuideApp.Tests
 {
     /// <summary>
-    /// The rules under the jobs, run against the bundled sample database in this test process.
+    /// The rules under the pages, run against the bundled sample database in this test process.
     /// </summary>
     public class RulesTests
     {
